@@ -81,9 +81,11 @@ namespace KNmHncmoBD
 
         #region "IAppServer"
         /// <summary>
-        /// The first attempt sits inside the try. A failed communication or a timeout triggers one
-        /// reconnect and one retry, but the retry runs inside the catch block, so any exception it
-        /// throws reaches the caller unwrapped rather than as a COMException.
+        /// The first attempt sits inside the try. A failed communication triggers one reconnect and
+        /// one retry, but the retry runs inside the catch block, so any exception it throws reaches
+        /// the caller unwrapped rather than as a COMException. A timeout triggers the reconnect but
+        /// no retry, as the server may already have applied the delta: the caller gets the
+        /// inactivity message.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -111,15 +113,10 @@ namespace KNmHncmoBD
                 else
                     return vTemp;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-
-                object vTemp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (vTemp == null)
-                    return DBNull.Value;
-                else
-                    return vTemp;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -538,9 +535,10 @@ namespace KNmHncmoBD
         #endregion
 
         /// <summary>
-        /// A reconnect is attempted on both communication failure and timeout, followed by one
-        /// retry. The cast is repeated in the retry, so a non-array pDataIN fails the same way on
-        /// both attempts. The retry itself is not guarded.
+        /// A reconnect is attempted on both communication failure and timeout. Only a communication
+        /// failure is followed by one retry, as after a timeout the server may already have run the
+        /// statement: the caller gets the inactivity message. The cast is repeated in the retry, so
+        /// a non-array pDataIN fails the same way on both attempts. The retry itself is not guarded.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -548,7 +546,6 @@ namespace KNmHncmoBD
             int result;
             object[] vTemp1;
             int result1;
-            int result2;
             try
             {
                 vTemp = (object[])pDataIN;
@@ -569,14 +566,10 @@ namespace KNmHncmoBD
                 pDataOUT = vTemp1;
                 return result1;                
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-
-                vTemp = (object[])pDataIN;
-                result2 = com.EjecutarSQL(vTemp, out vTemp1, out pStError);
-                pDataOUT = vTemp1;
-                return result2;    
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -124,6 +124,12 @@ namespace Tests
                 Thread.Sleep(1500);
                 object dataOut;
                 Assert.EndsWith("por favor ingrese nuevamente", Assert.Throws<COMException>(() => proxy.Generic(new object[] { 1 }, out dataOut)).Message);
+                string error;
+                Thread.Sleep(1500);
+                Assert.EndsWith("por favor ingrese nuevamente", Assert.Throws<COMException>(() => proxy.AS_ApplyUpdates("Sesion", new object[0], 0, out count, ref ownerData)).Message);
+                Thread.Sleep(1500);
+                Assert.EndsWith("por favor ingrese nuevamente", Assert.Throws<COMException>(() => proxy.EjecutarSQL(new object[] { "DELETE X" }, out dataOut, out error)).Message);
+                Assert.Equal(Rows, proxy.AS_GetRecords("Sesion", -1, out count, 0, "", ref param, ref ownerData));
             }
         }
 
