@@ -63,13 +63,15 @@ namespace KNmHncmoBD
 
         /// <summary>
         /// The endpoint values are stored before the channel is built so that InicializaServer can
-        /// rebuild the same connection later. Each call makes a new wrapper and replaces the
-        /// current channel without closing the previous one.
+        /// rebuild the same connection later. Each call aborts the current channel, if any, and
+        /// makes a new wrapper.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             ServiceWrapper<IKNmHncmoWCF> proxy = new ServiceWrapper<IKNmHncmoWCF>(valueA, valueB);
             com = proxy.Channel;
         }
