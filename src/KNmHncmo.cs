@@ -72,8 +72,7 @@ namespace KNmHncmoBD
             this.g_valueB = valueB;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            ServiceWrapper<IKNmHncmoWCF> proxy = new ServiceWrapper<IKNmHncmoWCF>(valueA, valueB);
-            com = proxy.Channel;
+            com = new ServiceWrapper<IKNmHncmoWCF>(valueA, valueB).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
@@ -140,7 +139,7 @@ namespace KNmHncmoBD
                 Params = "";
 
             object[] vTemp;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 vTemp = (object[])Params;
             else
             {
@@ -332,9 +331,8 @@ namespace KNmHncmoBD
             try
             {
                 this.g_data_in = p_data_in;
-                object[] vTemp = (object[])p_data_in;
                 object[] vTemp2;
-                int result = com.ProgramLogin(vTemp, out vTemp2, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out vTemp2, out p_txtError);
                 p_data_out = vTemp2;
                 return result;
             }
@@ -461,9 +459,8 @@ namespace KNmHncmoBD
         {
             try
             {
-                object[] vTemp = (object[])pArrPrograma;
                 object[] vTemp2;
-                com.BuscarPathProgramaArreglo(vTemp, pStParams, pStTipUsua, pStCodUsua, out vTemp2);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out vTemp2);
                 pDataOUT = vTemp2;
             }
             catch (FaultException ex)
@@ -488,9 +485,7 @@ namespace KNmHncmoBD
         {
             try
             {
-                object[] vTemp = (object[])pDataIN;
-                int result = com.GenerarRMT(vTemp);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -514,8 +509,7 @@ namespace KNmHncmoBD
         {
             try
             {
-                object[] vTemp = (object[])pDataIN;
-                com.AsignaEmpresa(vTemp);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -544,14 +538,11 @@ namespace KNmHncmoBD
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] vTemp;
             int result;
             object[] vTemp1;
-            int result1;
             try
             {
-                vTemp = (object[])pDataIN;
-                result = com.EjecutarSQL(vTemp, out vTemp1, out pStError);
+                result = com.EjecutarSQL((object[])pDataIN, out vTemp1, out pStError);
                 pDataOUT = vTemp1;
                 return result;                
             }
@@ -563,10 +554,9 @@ namespace KNmHncmoBD
             {
                 InicializaServer();
 
-                vTemp = (object[])pDataIN;
-                result1 = com.EjecutarSQL(vTemp, out vTemp1, out pStError);
+                result = com.EjecutarSQL((object[])pDataIN, out vTemp1, out pStError);
                 pDataOUT = vTemp1;
-                return result1;                
+                return result;                
             }
             catch (TimeoutException ex)
             {
