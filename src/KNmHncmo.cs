@@ -92,13 +92,13 @@ namespace KNmHncmoBD
         {
             try
             {
-                object vTemp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object vResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull.Value so that COM callers receive a variant
                 // Null instead of Nothing.
-                if (vTemp == null)
+                if (vResult == null)
                     return DBNull.Value;
                 else
-                    return vTemp;
+                    return vResult;
             }
             catch (FaultException ex)
             {
@@ -108,11 +108,11 @@ namespace KNmHncmoBD
             {
                 InicializaServer();
 
-                object vTemp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (vTemp == null)
+                object vResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (vResult == null)
                     return DBNull.Value;
                 else
-                    return vTemp;
+                    return vResult;
             }
             catch (TimeoutException ex)
             {
@@ -138,21 +138,21 @@ namespace KNmHncmoBD
             if (Params is DBNull)
                 Params = "";
 
-            object[] vTemp;
+            object[] vParams;
             if (Params is object[])
-                vTemp = (object[])Params;
+                vParams = (object[])Params;
             else
             {
-                vTemp = new object[1];
-                vTemp[0] = Params;
+                vParams = new object[1];
+                vParams[0] = Params;
             }
             try
             {
-                object Temp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vTemp, ref OwnerData);
+                object vRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vParams, ref OwnerData);
                 // Params is reset to "" after every call, so whatever the service returns through
                 // the ref array never reaches the COM caller.
                 Params = "";
-                return Temp;
+                return vRecords;
             }
             catch (FaultException ex)
             {
@@ -161,16 +161,16 @@ namespace KNmHncmoBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object Temp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vTemp, ref OwnerData);
+                object vRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vParams, ref OwnerData);
                 Params = "";
-                return Temp;
+                return vRecords;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object Temp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vTemp, ref OwnerData);
+                object vRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vParams, ref OwnerData);
                 Params = "";
-                return Temp;
+                return vRecords;
             }
             catch (Exception ex)
             {
@@ -185,17 +185,17 @@ namespace KNmHncmoBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] vTemp;
+            object[] vData;
             if (!(Data is DBNull))
-                vTemp = (object[])Data;
+                vData = (object[])Data;
             else
             {
-                vTemp = new object[1];
-                vTemp[0] = "";
+                vData = new object[1];
+                vData[0] = "";
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, vTemp);
+                return com.AS_DataRequest(ProviderName, vData);
             }
             catch (FaultException ex)
             {
@@ -204,7 +204,7 @@ namespace KNmHncmoBD
             catch (CommunicationException)
             {
                 InicializaServer();                
-                return com.AS_DataRequest(ProviderName, vTemp);
+                return com.AS_DataRequest(ProviderName, vData);
             }
             catch (TimeoutException ex)
             {
@@ -331,9 +331,9 @@ namespace KNmHncmoBD
             try
             {
                 this.g_data_in = p_data_in;
-                object[] vTemp2;
-                int result = com.ProgramLogin((object[])p_data_in, out vTemp2, out p_txtError);
-                p_data_out = vTemp2;
+                object[] vDataOUT;
+                int result = com.ProgramLogin((object[])p_data_in, out vDataOUT, out p_txtError);
+                p_data_out = vDataOUT;
                 return result;
             }
             catch (FaultException ex)
@@ -365,20 +365,20 @@ namespace KNmHncmoBD
         /// </summary>
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] vTemp;
+            object[] vDataIN;
             if (pDataIN is DBNull)
             {
-                vTemp = new object[1];
-                vTemp[0] = "";
+                vDataIN = new object[1];
+                vDataIN[0] = "";
             }
             else
-                vTemp = (object[])pDataIN;
+                vDataIN = (object[])pDataIN;
 
             try
             {
-                object[] vTemp2;
-                int result = com.Generic(vTemp, out vTemp2);
-                pDataOUT = vTemp2;
+                object[] vDataOUT;
+                int result = com.Generic(vDataIN, out vDataOUT);
+                pDataOUT = vDataOUT;
                 return result;
             }
             catch (FaultException ex)
@@ -459,9 +459,9 @@ namespace KNmHncmoBD
         {
             try
             {
-                object[] vTemp2;
-                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out vTemp2);
-                pDataOUT = vTemp2;
+                object[] vDataOUT;
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out vDataOUT);
+                pDataOUT = vDataOUT;
             }
             catch (FaultException ex)
             {
@@ -539,11 +539,11 @@ namespace KNmHncmoBD
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             int result;
-            object[] vTemp1;
+            object[] vDataOUT;
             try
             {
-                result = com.EjecutarSQL((object[])pDataIN, out vTemp1, out pStError);
-                pDataOUT = vTemp1;
+                result = com.EjecutarSQL((object[])pDataIN, out vDataOUT, out pStError);
+                pDataOUT = vDataOUT;
                 return result;                
             }
             catch (FaultException ex)
@@ -554,8 +554,8 @@ namespace KNmHncmoBD
             {
                 InicializaServer();
 
-                result = com.EjecutarSQL((object[])pDataIN, out vTemp1, out pStError);
-                pDataOUT = vTemp1;
+                result = com.EjecutarSQL((object[])pDataIN, out vDataOUT, out pStError);
+                pDataOUT = vDataOUT;
                 return result;                
             }
             catch (TimeoutException ex)
